@@ -6,7 +6,6 @@ using EditorFramework.Plugins;
 using EditorFramework.Routes.Tiles;
 using EditorFramework.UI;
 using StockPlugins.Generic;
-using EditorFramework.Physics.Distribution;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Xml;

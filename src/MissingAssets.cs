@@ -238,7 +238,7 @@ namespace StockPlugins
             }
             if (route.Present(Route.ContentFlags.Tracks))
             {
-                ProcessXml(BIN_TRACKS, BIN_TRACKS, items, route.Properties, XPATH_TRACKS);
+                ProcessXml(BIN_TRACKS, BIN_TRACKS, items, route.TrackTiles.Tracks, XPATH_TRACKS);
             }
             if (route.Present(Route.ContentFlags.Roads))
             {

@@ -151,6 +151,13 @@ namespace StockPlugins.Routes.CreateMapImage
 			}
 			private void RenderEasementCurve(XmlNode n)
 			{
+				float x = (float)StartX(n), y = (float)StartZ(n);
+				foreach (var step in EasementSteps(n))
+				{
+					items.Add(new EmfLine(get_pen(this.Color), x, y, x + (float)step[0], y + (float)step[1]));
+					x += (float)step[0];
+					y += (float)step[1];
+				}
 			}
 
 			public IEnumerator<EmfObject> GetEnumerator()

@@ -1,6 +1,7 @@
 using EditorFramework.Routes;
 using EditorFramework.Routes.Tiles;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using drw = System.Drawing; // RectangleF, Color
@@ -26,6 +27,10 @@ namespace StockPlugins.Routes.CreateMapImage
 			private const string TILEZ = "StartPos/cFarVector2/Z/cFarCoordinate/TileCoordinate/cTileCoordinate/Distance";
 			private const string TANGENT = "StartTangent";
 			private const string SIGN = "CurveSign";
+			private const string SHARPNESS = "Sharpness";
+			private const string OFFSET = "L0";
+			private const string TRAVERSAL = "TraversalSign";
+			private const int EASEMENT_STEPS = 16;
 
 			public abstract void RenderRibbon(XmlNode container);
 
@@ -69,6 +74,37 @@ namespace StockPlugins.Routes.CreateMapImage
 			protected static double Direction(XmlNode node)
 			{
 				return double.Parse(node.SelectSingleNode(SIGN).InnerText, IC);
+			}
+			protected static double Sharpness(XmlNode node)
+			{
+				return double.Parse(node.SelectSingleNode(SHARPNESS).InnerText, IC);
+			}
+			protected static double L0(XmlNode node)
+			{
+				return double.Parse(node.SelectSingleNode(OFFSET).InnerText, IC);
+			}
+			protected static double TraversalSign(XmlNode node)
+			{
+				return double.Parse(node.SelectSingleNode(TRAVERSAL).InnerText, IC);
+			}
+			/// <summary>
+			/// Splits an easement into short straight steps, each given as its X and Z offset from the
+			/// previous point. Its curvature at distance s from its start is Sharpness x (L0 +
+			/// TraversalSign x s), turning to the side of CurveSign as an arc does, so the heading
+			/// changes by -CurveSign x Sharpness x (L0 x s + TraversalSign x s^2 / 2). Each step is the
+			/// chord of an arc turning at the step's mean rate.
+			/// </summary>
+			protected static IEnumerable<double[]> EasementSteps(XmlNode node)
+			{
+				double heading = Math.Atan2(Sin(node), Cos(node)), step = Length(node) / EASEMENT_STEPS;
+				double sign = Direction(node), sharpness = Sharpness(node), l0 = L0(node), traversal = TraversalSign(node);
+				Func<double, double> turn = s => -sign * sharpness * (l0 * s + traversal * s * s / 2);
+				for (int i = 0; i < EASEMENT_STEPS; i++)
+				{
+					double begin = turn(i * step), delta = turn((i + 1) * step) - begin;
+					double chord = delta == 0 ? step : step * Math.Sin(delta / 2) / (delta / 2);
+					yield return new[] { chord * Math.Cos(heading + begin + delta / 2), chord * Math.Sin(heading + begin + delta / 2) };
+				}
 			}
 			/// <summary>
 			/// The tangent appears either as space-separated text "cos sin" or as two child

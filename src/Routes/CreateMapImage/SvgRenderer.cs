@@ -170,6 +170,8 @@ namespace StockPlugins.Routes.CreateMapImage
 			}
 			private void DrawEasementCurve(XmlNode node, StringBuilder sb)
 			{
+				foreach (var step in EasementSteps(node))
+					sb.AppendFormat(IC, "l{0},{1} ", step[0], -step[1]);
 			}
 		}
 	}
