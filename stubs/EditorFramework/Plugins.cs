@@ -24,18 +24,12 @@ namespace EditorFramework.Plugins
 		public PluginAttribute(PluginCategory category, uint capabilities, string name, string author, string icon, string description)
 		{
 			Category = category;
-			Capabilities = capabilities;
 			Name = name;
-			Author = author;
-			Icon = icon;
 			Description = description;
 		}
 
 		public PluginCategory Category { get; private set; }
-		public uint Capabilities { get; private set; }
 		public string Name { get; private set; }
-		public string Author { get; private set; }
-		public string Icon { get; private set; }
 		public string Description { get; private set; }
 	}
 }
