@@ -98,11 +98,12 @@ namespace StockPlugins.Generic
 				return;
 
 			var item = listAssets.SelectedItems[0];
-			if (comboReplacement.SelectedIndex > 0)
-				replacements[(Asset)item.Tag] = installed[comboReplacement.SelectedIndex - 1];
+			var replacement = comboReplacement.SelectedIndex > 0 ? installed[comboReplacement.SelectedIndex - 1] : null;
+			if (replacement != null)
+				replacements[(Asset)item.Tag] = replacement;
 			else
 				replacements.Remove((Asset)item.Tag);
-			item.SubItems[1].Text = comboReplacement.SelectedIndex > 0 ? installed[comboReplacement.SelectedIndex - 1].Path : "";
+			item.SubItems[1].Text = replacement != null ? replacement.Path : "";
 		}
 
 		private void OnReplaceClick(object sender, EventArgs e)

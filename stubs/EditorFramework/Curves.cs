@@ -75,10 +75,15 @@ namespace EditorFramework.Routes.Tiles
 			double length = Number(curve, "Length");
 			Func<double, double> turn = s => 0;
 			if (curve.Name == "cCurveArc")
-				turn = s => -Number(curve, "CurveSign") * Number(curve, "Curvature") * s;
+			{
+				double rate = -Number(curve, "CurveSign") * Number(curve, "Curvature");
+				turn = s => rate * s;
+			}
 			else if (curve.Name == "cCurveEasement")
-				turn = s => -Number(curve, "CurveSign") * Number(curve, "Sharpness")
-					* (Number(curve, "L0") * s + Number(curve, "TraversalSign") * s * s / 2);
+			{
+				double rate = -Number(curve, "CurveSign") * Number(curve, "Sharpness"), l0 = Number(curve, "L0"), traversal = Number(curve, "TraversalSign");
+				turn = s => rate * (l0 * s + traversal * s * s / 2);
+			}
 			double x = start.X, z = start.Z, h = length / STEPS;
 			for (int i = 0; i < STEPS; i++)
 			{
