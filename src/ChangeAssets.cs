@@ -94,9 +94,7 @@ namespace StockPlugins
 				{
 					foreach (XmlNode node in tracks.Tracks.GetNodes("/cRecordSet/Record/Network-cTrackNetwork/RibbonContainer/Network-cRibbonContainerUnstreamed/Ribbon/Network-cTrackRibbon"))
 					{
-						// Unlike the other passes, this scan checks only e.Cancel and not
-						// Controller.CancelRequested.
-						if (e.Cancel)
+						if (e.Cancel || Controller.CancelRequested)
 							return;
 						try
 						{

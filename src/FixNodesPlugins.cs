@@ -53,7 +53,7 @@ namespace StockPlugins
 					return Math.Sign(x.X - y.X);
 				// Angles differing by about PI are treated as equal, so the two opposite-facing
 				// ends meeting at one point land on the same key.
-				if (Math.Abs(x.Angle - y.Angle) < accuracy || (Math.PI - Math.Abs(x.Angle - y.Angle)) < accuracy)
+				if (Math.Abs(x.Angle - y.Angle) < accuracy || Math.Abs(Math.PI - Math.Abs(x.Angle - y.Angle)) < accuracy)
 					return 0;
 				return Math.Sign(x.Angle - y.Angle);
 			}

@@ -377,8 +377,8 @@ namespace StockPlugins
                 if (xml == null) return;
                 foreach (var path in xpath)
                 {
-                    // An exception here ends only the current path for this tile. Nodes already
-                    // added from that path stay counted, and the next path still runs.
+                    // An exception here ends only the current path for this tile and is reported.
+                    // Nodes already added from that path stay counted, and the next path still runs.
                     try
                     {
                         foreach (System.Xml.XmlNode node in xml.GetNodes(path))
@@ -386,7 +386,10 @@ namespace StockPlugins
                             AddAsset(section, entries, Asset.FromXml(node), e);
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("Error scanning tile {0}: {1}", e.Name, ex.Message);
+                    }
                 }
             });
         }

@@ -24,13 +24,13 @@ namespace StockPlugins.Tests
 		/// <summary>
 		/// Ribbon 1 in tile (0, 0): a straight from (900, 500) east, then a right-hand quarter circle of
 		/// radius 100 ending at (1050, 400) heading south. Ribbon 2 in tile (1, 0) starts there, moved
-		/// by offset, and heads south. Every ribbon end has a loose node.
+		/// by offset, and heads south, or at the given angle. Every ribbon end has a loose node.
 		/// </summary>
-		private static void Write(TestRoute r, string folder, string container, string element, double offset)
+		private static void Write(TestRoute r, string folder, string container, string element, double offset, double angle = -Math.PI / 2)
 		{
 			r.Write(folder + "+000000+000000.bin", N("cRecordSet/Record/" + container, Ribbon(element, 1, Curve("cCurveStraight", 900, 500, 0, 50)
 				+ Curve("cCurveArc", 950, 500, 0, 50 * Math.PI, N("Curvature", 0.01) + N("CurveSign", 1)), 0)));
-			r.Write(folder + "+000001+000000.bin", N("cRecordSet/Record/" + container, Ribbon(element, 2, Curve("cCurveStraight", 1050 + offset, 400, -Math.PI / 2, 100), 0)));
+			r.Write(folder + "+000001+000000.bin", N("cRecordSet/Record/" + container, Ribbon(element, 2, Curve("cCurveStraight", 1050 + offset, 400, angle, 100), 0)));
 		}
 
 		private static string Run(Action<string[]> plugin, params string[] args)
@@ -84,7 +84,7 @@ namespace StockPlugins.Tests
 		}
 
 		[Fact]
-		public void AnInvalidAccuracyStopsAndEndsFartherApartAreNotJoined()
+		public void AnInvalidAccuracyStopsAndEndsFartherApartOrAtASharpAngleAreNotJoined()
 		{
 			using (var r = new TestRoute())
 			{
@@ -95,6 +95,10 @@ namespace StockPlugins.Tests
 				var before = r.Read(ROADS + "+000000+000000.bin");
 				Assert.Contains("No mathing nodes found.", Run(args => FixNodesPlugins.FixNodesInRoads(r.Route.RoadTiles, args), "3"));
 				Assert.Equal(before, r.Read(ROADS + "+000000+000000.bin"));
+
+				// Headings 3.64 rad apart, more than PI, are neither the same nor opposite.
+				Write(r, ROADS, "Network-cRoadRibbonContainer", "Network-cRoadRibbon", 0, Math.PI / 2 + 0.5);
+				Assert.Contains("No mathing nodes found.", Run(args => FixNodesPlugins.FixNodesInRoads(r.Route.RoadTiles, args)));
 			}
 		}
 	}

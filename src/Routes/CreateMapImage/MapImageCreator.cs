@@ -94,7 +94,11 @@ namespace StockPlugins.Routes.CreateMapImage
 						t.RenderRibbon(node);
 					}
 				}
-				catch { }
+				catch (Exception ex)
+				{
+					// A tile that can't be read fails the export, so no incomplete image is saved.
+					throw new InvalidDataException("Tile " + tile.Name + ": " + ex.Message, ex);
+				}
 
 				// Renderers share a single writer or Graphics, so EndTile calls must not overlap.
 				lock (this)
