@@ -15,7 +15,7 @@ namespace StockPlugins {
 	/// </summary>
 	public static class FixNodeHeight {
 
-		[Plugin(PluginCategory.Tracks, 16777216u, "Fix Height of Junctions", "plugin-author", null, "Aligns origin height markers in nodes to the same level.")]
+		[Plugin(PluginCategory.Tracks, PluginCapabilities.PerformAction, "Fix Height of Junctions", "plugin-author", null, "Aligns origin height markers in nodes to the same level.")]
 		public static void FixNodeHeightInTracks(TrackTilesCollection tracks, string[] args) {
 			// Defaults to the lowest height; an unknown or missing first argument keeps this
 			// default, and matching ignores case.

@@ -220,7 +220,7 @@ namespace StockPlugins
         }
 
 
-        [Plugin(PluginCategory.Route, 0x01000000, "List Missing Assets", "plugin-author", null, "Checks a route for the missing assets.")]
+        [Plugin(PluginCategory.Route, PluginCapabilities.PerformAction, "List Missing Assets", "plugin-author", null, "Checks a route for the missing assets.")]
         public static void ListMissingAssetsInRoute(Route route, string[] args)
         {
             // Whole-file results and per-tile results are kept apart because only tile entries
@@ -265,7 +265,7 @@ namespace StockPlugins
 
 
 
-        [Plugin(PluginCategory.Scenario, 0x01000000, "List Missing Assets", "plugin-author", null, "Checks a scenario for the missing assets.")]
+        [Plugin(PluginCategory.Scenario, PluginCapabilities.PerformAction, "List Missing Assets", "plugin-author", null, "Checks a scenario for the missing assets.")]
         public static void ListMissingAssetsInScenario(Scenario scenario, string[] args)
         {
             var items = CreateDictionaryForFiles(BIN_SPROPERTIES, BIN_SCENARIO, BIN_NETWORK);

@@ -124,7 +124,7 @@ namespace StockPlugins.Routes.CreateMapImage
 		};
 
 		[STAThread]
-		[Plugin(PluginCategory.Route, 0x01000000u, "Create Route Map Image", "mapmaker", null,
+		[Plugin(PluginCategory.Route, PluginCapabilities.PerformAction, "Create Route Map Image", "mapmaker", null,
 			"Creates route image in EMF or SVG format. Image contains tracks, roads and lofts.")]
 		public static void CreateMapImage(Route route, string[] args)
 		{
