@@ -17,7 +17,7 @@ namespace StockPlugins.Routes.CreateMapImage
 	internal class EmfRenderer : MapRenderer
 	{
 		private string filename;
-		private i.Metafile f;
+		private i.Metafile metafile;
 		private s.Graphics g;
 		private Dictionary<s.Color, s.Pen> pens;
 
@@ -36,9 +36,9 @@ namespace StockPlugins.Routes.CreateMapImage
 
 			// Z is negated because world Z grows upward while the metafile Y axis grows downward;
 			// the frame therefore starts at -Bottom.
-			f = CreateMetafile(new s.RectangleF(area.Left / scale, -area.Bottom / scale,
+			metafile = CreateMetafile(new s.RectangleF(area.Left / scale, -area.Bottom / scale,
 				area.Width / scale, area.Height / scale));
-			g = InitializeGraphics(f, scale);
+			g = InitializeGraphics(metafile, scale);
 		}
 
 		public override MapTileRenderer BeginTile(Tile tile, System.Drawing.Color color)
@@ -63,7 +63,7 @@ namespace StockPlugins.Routes.CreateMapImage
 				pen.Dispose();
 			g.Dispose();
 
-			FinalizeMetafile(f, save ? filename : null);
+			FinalizeMetafile(metafile, save ? filename : null);
 		}
 
 		/// <summary>

@@ -76,17 +76,17 @@ namespace StockPlugins.Routes.CreateMapImage
 				}
 			}
 
-			private void ProcessTile(RenderEntity lowerLayer, Tile tile, ParallelLoopState state)
+			private void ProcessTile(RenderEntity layer, Tile tile, ParallelLoopState state)
 			{
 				this.ReportProgress(0, new ProgressInfo("Generating map image...",
-					string.Format("Rendering {0}...", lowerLayer.Name),
+					string.Format("Rendering {0}...", layer.Name),
 					"Processing tile: " + tile.Name));
 
-				var t = renderer.BeginTile(tile, lowerLayer.Color);
+				var t = renderer.BeginTile(tile, layer.Color);
 
 				try
 				{
-					foreach (XmlNode node in tile.Edit().GetNodes(lowerLayer.XPath))
+					foreach (XmlNode node in tile.Edit().GetNodes(layer.XPath))
 					{
 						if (CheckCancellation(state))
 							return;

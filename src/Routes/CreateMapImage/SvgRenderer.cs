@@ -158,15 +158,15 @@ namespace StockPlugins.Routes.CreateMapImage
 				double beginCenterX = startX + Sin(node) * radius * direction;
 				double beginCenterZ = startZ - Cos(node) * radius * direction;
 
-				double tempX = System.Math.Cos(angle) * (startX - beginCenterX)
+				double endX = System.Math.Cos(angle) * (startX - beginCenterX)
 					- System.Math.Sin(angle) * (startZ - beginCenterZ) + beginCenterX;
-				double tempZ = System.Math.Cos(angle) * (startZ - beginCenterZ)
+				double endZ = System.Math.Cos(angle) * (startZ - beginCenterZ)
 					+ System.Math.Sin(angle) * (startX - beginCenterX) + beginCenterZ;
 
 				// The sweep flag follows CurveSign. Arcs are assumed shorter than half a circle,
 				// because the large-arc flag is always 0.
 				sb.AppendFormat(IC, "a{0},{0},0,0,{1},{2},{3} ",
-					System.Math.Abs(radius), direction < 0 ? 0 : 1, tempX - startX, -(tempZ - startZ));
+					System.Math.Abs(radius), direction < 0 ? 0 : 1, endX - startX, -(endZ - startZ));
 			}
 			private void DrawEasementCurve(XmlNode node, StringBuilder sb)
 			{
