@@ -44,7 +44,7 @@ namespace StockPlugins
 			}
 			// Check if two connections are on the same curve.
 			public int Compare(CurvePosition x, CurvePosition y)
-			{	// Consider two nodes as indentical if the difference between coordinates is smaller than the accuracy
+			{	// Consider two nodes as identical if the difference between coordinates is smaller than the accuracy
 				// Z is compared first, then X, then angle; a difference within the tolerance
 				// counts as equal so the next field decides.
 				if (Math.Abs(x.Z - y.Z) > accuracy)
@@ -112,7 +112,7 @@ namespace StockPlugins
 				}
 				Console.ClearLine();
 			}
-			// Associate the two edges at each curve en.
+			// Associate the two edges at each curve end.
 			Console.Write("Scanning curves...");
 			SortedList<CurvePosition, List<Tuple<Guid, bool, short, short, XmlEditor, XmlNode>>> curveEdges
 				= new SortedList<CurvePosition, List<Tuple<Guid,bool,short,short,XmlEditor,XmlNode>>>(new EdgeComparer(accuracy));
@@ -160,7 +160,7 @@ namespace StockPlugins
 						// for the beginning and 1 for the end.
 						frag1.InnerXml = string.Format(IC, CONNECTION_TEMPLATE, BitConverter.ToUInt64(con.Item1.ToByteArray(), 0), BitConverter.ToUInt64(con.Item1.ToByteArray(), 8), con.Item1, con.Item2 ? "0000" : "F03F", con.Item2 ? "0" : "1");
 						connections[0].Item6["Connection"].AppendChild(frag1);
-						// Remove lousy connection.
+						// Remove the loose connection.
 						con.Item6.ParentNode.RemoveChild(con.Item6);
 						if (!modifiedEditors.Contains(con.Item5))
 							modifiedEditors.Add(con.Item5);
